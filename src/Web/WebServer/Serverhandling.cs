@@ -101,7 +101,7 @@ namespace GalveVel.Web.WebServer
                     if (getStream != null)
                     {
                         Stream stream = null;
-                        getStream(words[1], out stream);
+                        getStream(words[1], ref stream);
                         if (stream != null)
                         {
                             SendStream(stream, words[1]);
@@ -141,7 +141,7 @@ namespace GalveVel.Web.WebServer
                     String[] fileid = tada[1].Split("=".ToCharArray());
                     //get the filename now
                     String filenameToSend = String.Empty;
-                    getFile(fileid[1], out filenameToSend);
+                    getFile(fileid[1], ref filenameToSend);
                     sendFile(filenameToSend);
                 }
                 return true;
@@ -154,7 +154,7 @@ namespace GalveVel.Web.WebServer
                     String[] tada = words[1].Split("=".ToCharArray());
                     //get the filename now
                     String filenameToReDirect = String.Empty;
-                    getFile(tada[1], out filenameToReDirect);
+                    getFile(tada[1], ref filenameToReDirect);
                     sendRedirectGetFile(new FileInfo(filenameToReDirect).Name, tada[1]);
                 }
                 return true;
