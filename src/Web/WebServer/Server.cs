@@ -97,7 +97,7 @@ namespace GalveVel.Web.WebServer
         public void Stop()
         {
             ServerRunning = false;
-            MyClientThread.Abort();
+            MyClientThread.Join();
         }
 
         /// <summary>
@@ -137,6 +137,7 @@ namespace GalveVel.Web.WebServer
         private void e_Completed(IAsyncResult ar)
         {
             Socket socket = (Socket)ar.AsyncState;
+            if (!ServerRunning) return;
             Socket client = socket.EndAccept(ar);
 
             // Ein "Serverhandling" erstellen, der die Verarbeitung des Requests übernimmt

@@ -121,7 +121,7 @@ namespace GalveVel.Web.WebServer
             if (file.Contains(":")) return false;
             try
             {
-                String root = Path.GetFullPath(WebRootFolder).TrimEnd('\\') + "\\";
+                String root = Path.GetFullPath(WebRootFolder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
                 String full = Path.GetFullPath(WebRootFolder + "\\" + file);
                 return full.StartsWith(root, StringComparison.OrdinalIgnoreCase);
             }
