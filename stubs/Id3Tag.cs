@@ -91,7 +91,7 @@ namespace Id3Tag
             using (TagLib.File file = TagLib.File.Create(filePath))
             {
                 TagLib.Id3v2.Tag tag = (TagLib.Id3v2.Tag)file.GetTag(TagLib.TagTypes.Id3v2, true);
-                tag.Version = tagV2.Version;
+                tag.Version = tagV2 is TagContainerV4 ? (byte)4 : (byte)3;
                 foreach (IFrame frame in tagV2)
                 {
                     if (frame is TextFrame text)
@@ -136,12 +136,10 @@ namespace Id3Tag.HighLevel
 
     public class TagContainer : List<IFrame>
     {
-        public virtual byte Version => 3;
     }
 
     public class TagContainerV4 : TagContainer
     {
-        public override byte Version => 4;
     }
 
     public class Genre
