@@ -7,6 +7,7 @@ dotnet build example/Example.csproj -nologo -v q
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 export MONO_IOMAP=all
 status=0
+rm -f tests/bin/results.xml
 mono "$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" tests/bin/Debug/net48/GalveVel.Tests.dll \
   -noappdomain -xml tests/bin/results.xml "$@" || status=$?
 passed=$(grep -o 'passed="[0-9]*"' tests/bin/results.xml | head -1 | tr -dc 0-9)

@@ -90,6 +90,8 @@ namespace Id3Tag
         {
             using (TagLib.File file = TagLib.File.Create(filePath))
             {
+                // The container replaces the file's ID3v2 tag as a whole.
+                file.RemoveTags(TagLib.TagTypes.Id3v2);
                 TagLib.Id3v2.Tag tag = (TagLib.Id3v2.Tag)file.GetTag(TagLib.TagTypes.Id3v2, true);
                 tag.Version = tagV2 is TagContainerV4 ? (byte)4 : (byte)3;
                 foreach (IFrame frame in tagV2)

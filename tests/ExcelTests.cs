@@ -71,6 +71,10 @@ namespace GalveVel.Tests
                     Cell(sheet, 3, 1).Value, Cell(sheet, 4, 1).Value, Cell(sheet, 5, 1).Value, Cell(sheet, 6, 2).Value, Cell(sheet, 7, 2).Value });
             Assert.True(Cell(sheet, 1, 1).Font.Bold && Cell(sheet, 3, 1).Font.Bold);
             Assert.False(Cell(sheet, 2, 1).Font.Bold);
+
+            MyExcelSerializer listSerializer = new MyExcelSerializer();
+            listSerializer.Seriliaze(new List<object> { "Pen", 3 }, "unused.xls");
+            Assert.Equal(new object[] { "Pen", "3" }, new[] { Cell(OpenSheet(listSerializer), 1, 1).Value, Cell(OpenSheet(listSerializer), 2, 1).Value });
         }
     }
 }

@@ -103,12 +103,15 @@ namespace GalveVel.Tests
             Mp3.Year = "2001";
             Mp3.TrackNumber = "4";
             Mp3.Genre = "Jazz";
+            Mp3.Comment = "New Comment";
 
             Mp3.WriteMp3Tag();
             Mp3.ReadMp3Tag(path);
 
-            Assert.Equal(new[] { "New Title", "New Artist", "New Album", "2001", "4", "Jazz" },
-                new[] { Mp3.Title, Mp3.Artist, Mp3.Album, Mp3.Year, Mp3.TrackNumber, Mp3.Genre });
+            Assert.Equal(new[] { "New Title", "New Artist", "New Album", "2001", "4", "Jazz", "New Comment" },
+                new[] { Mp3.Title, Mp3.Artist, Mp3.Album, Mp3.Year, Mp3.TrackNumber, Mp3.Genre, Mp3.Comment });
+            using (File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                Assert.Throws<IOException>(() => Mp3.WriteMp3Tag());
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace GalveVel.Tests
             File.WriteAllText(path, "#EXTINF:long,Name\n/music/a.mp3\n");
 
             Assert.Throws<FormatException>(() => new M3U().LoadM3UFile(path));
+            File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
         }
 
         [Fact]
@@ -106,6 +107,7 @@ namespace GalveVel.Tests
                 Assert.StartsWith("file:///", track["location"].InnerText);
                 Assert.Equal("23445", track["duration"].InnerText);
                 Assert.Contains("sout=#transcode", track["extension"].InnerText);
+                Assert.Equal("http://www.videolan.org/vlc/playlist/ns/0/", track["extension"]["vlc:option"].NamespaceURI);
             }
             finally { Environment.CurrentDirectory = workingDirectory; }
         }

@@ -11,7 +11,7 @@ namespace GalveVel.Tests
     public class ServerTests
     {
         // Sends one request to 127.0.0.1 and returns the head (status line and headers) and the body of the answer.
-        static string Request(int port, string requestLine, out byte[] body)
+        static string Request(int port, string requestLine, out byte[] body, int delay = 0)
         {
             TcpClient client = new TcpClient();
             for (int tries = 0; !client.Connected; tries++)
@@ -23,6 +23,7 @@ namespace GalveVel.Tests
             using (NetworkStream stream = client.GetStream())
             {
                 stream.ReadTimeout = 5000;
+                Thread.Sleep(delay);
                 byte[] request = Encoding.ASCII.GetBytes(requestLine + " HTTP/1.0\r\n\r\n");
                 stream.Write(request, 0, request.Length);
                 MemoryStream answer = new MemoryStream();
@@ -70,6 +71,15 @@ namespace GalveVel.Tests
 
                 head = Get(38101, "/data.txt", out body);
                 Assert.Contains("Content-Type: application/octet-stream", head);
+                Assert.Equal("payload", body);
+
+                byte[] bytes;
+                Request(38101, "GET /data.txt", out bytes, 200);
+                Assert.Equal("payload", Encoding.UTF8.GetString(bytes).TrimEnd());
+
+                TcpClient reset = new TcpClient("127.0.0.1", 38101) { LingerState = new LingerOption(true, 0) };
+                reset.Close();
+                Get(38101, "/data.txt", out body);
                 Assert.Equal("payload", body);
             }
             finally { server.Stop(); }

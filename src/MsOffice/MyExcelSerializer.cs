@@ -67,7 +67,12 @@ namespace GalveVel.MsOffice
                         // After the items, the list's own non-indexed properties, such as Count,
                         // are written as well.
                         object objectInList = ItemPropertyinfo.GetValue(objectToSerialize, new object[] { j });
-                        if (j == 0)
+                        if (objectInList is IConvertible)
+                        {
+                            // A string or number is written as its value, one item a row.
+                            myExcelWorkSheet.Cells[currentLineNo++, currentCoulmnNo] = objectInList.ToString();
+                        }
+                        else if (j == 0)
                         {
                             WriteElements(objectInList, true);
                         }

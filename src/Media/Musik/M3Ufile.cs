@@ -22,11 +22,12 @@ namespace GalveVel.Media.Musik
 
             bool nextLineNameOrLength = false;
             M3UItem m3uItem = new M3UItem();
+            using (fs)
             while (!sr.EndOfStream)
             {
                 string Line = sr.ReadLine();
 
-                if (Line.Contains("#EXTM3U"))
+                if (Line.Contains("#EXTM3U") || (Line.StartsWith("#") && !Line.Contains("#EXTINF")))
                 {
                     continue;
                 }

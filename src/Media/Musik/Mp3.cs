@@ -102,7 +102,7 @@ namespace GalveVel.Media.Musik
                                         Artist= textFrame.Content;
                                         break;
                                     case "TCON":
-                                        if (textFrame.Content.Contains("("))
+                                        if (textFrame.Content.StartsWith("(") && textFrame.Content.Contains(")"))
                                         {
                                             String genreStr = textFrame.Content.Substring(1, textFrame.Content.IndexOf(")") - 1);
                                             int genreInt = 0;
@@ -153,6 +153,8 @@ namespace GalveVel.Media.Musik
                 tagV1.Title = Title;
                 tagV1.TrackNumber = TrackNumber;
                 tagV1.Year = Year;
+                tagV1.Comment = Comment;
+                tagV1.Genre = Genre;
 
                 tagV2.Add(new TextFrame("TIT2", Title, Encoding.Default));
                 tagV2.Add(new TextFrame("TALB", Album, Encoding.Default));
@@ -161,6 +163,7 @@ namespace GalveVel.Media.Musik
                 tagV2.Add(new TextFrame("TPE1", Artist, Encoding.Default));
                 tagV2.Add(new TextFrame("TCON", Genre, Encoding.Default));
                 tagV2.Add(new TextFrame("TLEN", Length, Encoding.Default));
+                tagV2.Add(new CommentFrame { Text = Comment });
             
                 try
                 {
@@ -169,6 +172,7 @@ namespace GalveVel.Media.Musik
                 }
                 catch (Exception)
                 {
+                    throw;
                 };
             }
         }

@@ -44,7 +44,7 @@ namespace GalveVel.Media.VLC_Streaming
         {
             if (VlcProcess != null) try { VlcProcess.Kill(); }
                 catch (Exception) { };
-            if (StreamingString != "" && Filenames[0] != "" && PathToVLC != "")
+            if (StreamingString != "" && !String.IsNullOrEmpty(Filenames[0]) && PathToVLC != "")
             {
                 VideoPlaylist.GenerateASXPL(Filenames, Application.StartupPath, Application.StartupPath + "\\" + "streaminplaylist.asx");
                 VlcProcess = Process.Start(PathToVLC, "\"" + Application.StartupPath + "\\" + "streaminplaylist.asx" + "\" " + StreamingString);

@@ -76,7 +76,7 @@ namespace GalveVel.Media.Video
             foreach (String a in filesPar)
             {
                 cnt++;
-                piece += "<Entry><Ref href = \"" + a + "\"/></Entry>\r\n";
+                piece += "<Entry><Ref href = \"" + System.Security.SecurityElement.Escape(a) + "\"/></Entry>\r\n";
             }
             piece += "</ASX>\r\n";
             sw = new StreamWriter(p_before, false, System.Text.Encoding.UTF8);

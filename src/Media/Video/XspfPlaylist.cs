@@ -18,7 +18,7 @@ namespace GalveVel.Media.Video
             rootAttribut = myDocument.CreateAttribute("xmlns");
             rootAttribut.Value = "http://xspf.org/ns/0/";
             root.Attributes.Append(rootAttribut);
-            rootAttribut = myDocument.CreateAttribute("xmlns:vnc");
+            rootAttribut = myDocument.CreateAttribute("xmlns:vlc");
             rootAttribut.Value = "http://www.videolan.org/vlc/playlist/ns/0/";
             root.Attributes.Append(rootAttribut);
             //create elements
@@ -38,10 +38,10 @@ namespace GalveVel.Media.Video
             rootAttribut = myDocument.CreateAttribute("application");
             rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
             extension1.Attributes.Append(rootAttribut);
-            XmlElement vlcid = myDocument.CreateElement("vlc:id");
+            XmlElement vlcid = myDocument.CreateElement("vlc:id", "http://www.videolan.org/vlc/playlist/ns/0/");
             XmlNode vlcidText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             vlcidText.InnerText = "0";
-            XmlElement vlcoption = myDocument.CreateElement("vlc:option");
+            XmlElement vlcoption = myDocument.CreateElement("vlc:option", "http://www.videolan.org/vlc/playlist/ns/0/");
             XmlNode vlcoptionText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             vlcoptionText.InnerText = "sout=#transcode{vcodec=mp2v,vb=2000,fps=30,width=640,acodec=mp3,ab=128,channels=2,samplerate=48000}:std{access=http,mux=ts,dst=0.0.0.0:8080}";
 
@@ -50,7 +50,7 @@ namespace GalveVel.Media.Video
             rootAttribut = myDocument.CreateAttribute("application");
             rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
             extension2.Attributes.Append(rootAttribut);
-            XmlElement vlcitem = myDocument.CreateElement("vlc:item");
+            XmlElement vlcitem = myDocument.CreateElement("vlc:item", "http://www.videolan.org/vlc/playlist/ns/0/");
             rootAttribut = myDocument.CreateAttribute("tid");
             rootAttribut.Value = "0";
             vlcitem.Attributes.Append(rootAttribut);

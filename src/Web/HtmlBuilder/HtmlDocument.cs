@@ -113,7 +113,7 @@ namespace GalveVel.Web.HtmlBuilder
         public void WriteInFolder(string folder)
         {
             // Nothing is written when the file name or the folder is empty.
-            if (this.FileName != "" && folder != "")
+            if (!string.IsNullOrEmpty(this.FileName) && folder != "")
             {
                 //Name of the file
                 string sFilePath = folder + "\\" + FileName;

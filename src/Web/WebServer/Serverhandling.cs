@@ -29,9 +29,9 @@ namespace GalveVel.Web.WebServer
 
         public void Run()
         {
-            String data = getContent();
             try
             {
+                String data = getContent();
                 String[] lines = data.Split(Environment.NewLine.ToCharArray());
                 String[] words = lines[0].Split(" ".ToCharArray());
                 if (words[0] == "GET")
@@ -90,7 +90,7 @@ namespace GalveVel.Web.WebServer
                         SendContent(words, pos);
                     }
                     //handle function calls
-                    GetFile(words);
+                    else GetFile(words);
                 }
             }
             else
@@ -177,7 +177,7 @@ namespace GalveVel.Web.WebServer
             sendText("Server: WellatecWebserver 1.00");
             sendText("Connection: close");
             sendText("Content-Type: text/html; charset=UTF-8");
-            sendText("Content-Length: " + (tosend.Length + Environment.NewLine.Length));
+            sendText("Content-Length: " + Encoding.UTF8.GetByteCount(tosend + Environment.NewLine));
             sendText("");
             sendText(tosend);
         }
@@ -243,7 +243,7 @@ namespace GalveVel.Web.WebServer
                         i = stream.Length;
                     }
                     byte[] sendData = new byte[read];
-                    stream.Read(sendData, 0, read);
+                    for (int got = 0, n = 1; got < read && n > 0; got += n) n = stream.Read(sendData, got, read - got);
                     Sock.Send(sendData);
                 }
                 stream.Close();
@@ -259,18 +259,25 @@ namespace GalveVel.Web.WebServer
                 }
                 else throw e;
             }
+            finally
+            {
+                stream.Close();
+            }
         }
 
         private String getContent()
         {
             String content = "";
             Thread.Sleep(10);
-            while (Sock.Available > 0)
+            // Waits up to 5 seconds for the blank line that ends the request's headers.
+            Sock.ReceiveTimeout = 5000;
+            while (Sock.Available > 0 || !content.Replace("\r", "").Contains("\n\n"))
             {
-                int size = Sock.Available;
+                int size = Math.Max(Sock.Available, 1);
                 Byte[] buffer = new Byte[size];
-                Sock.Receive(buffer, size, SocketFlags.None);
-                content += Encoding.UTF8.GetString(buffer);
+                size = Sock.Receive(buffer, size, SocketFlags.None);
+                if (size == 0) break;
+                content += Encoding.UTF8.GetString(buffer, 0, size);
                 Thread.Sleep(10);
             }
             return content;
@@ -278,7 +285,13 @@ namespace GalveVel.Web.WebServer
 
         private void LogConsole(String Message)
         {
-            Console.WriteLine(((IPEndPoint)Sock.RemoteEndPoint).Address.ToString() + " - " + Message);
+            try
+            {
+                Console.WriteLine(((IPEndPoint)Sock.RemoteEndPoint).Address.ToString() + " - " + Message);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }
