@@ -74,7 +74,8 @@ namespace GalveVel.Tests
 
             MyExcelSerializer listSerializer = new MyExcelSerializer();
             listSerializer.Seriliaze(new List<object> { "Pen", 3 }, "unused.xls");
-            Assert.Equal(new object[] { "Pen", "3" }, new[] { Cell(OpenSheet(listSerializer), 1, 1).Value, Cell(OpenSheet(listSerializer), 2, 1).Value });
+            Worksheet listSheet = OpenSheet(listSerializer);
+            Assert.Equal(new object[] { "Pen", "3" }, new[] { Cell(listSheet, 1, 1).Value, Cell(listSheet, 2, 1).Value });
         }
     }
 }

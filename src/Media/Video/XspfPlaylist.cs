@@ -10,6 +10,7 @@ namespace GalveVel.Media.Video
         public XspfPlaylist()
         {
             XmlDocument myDoc = myDocument;
+            string vlcNamespace = "http://www.videolan.org/vlc/playlist/ns/0/";
             //create root-element
             XmlElement root = myDocument.CreateElement("playlist");
             XmlAttribute rootAttribut = myDocument.CreateAttribute("version");
@@ -19,7 +20,7 @@ namespace GalveVel.Media.Video
             rootAttribut.Value = "http://xspf.org/ns/0/";
             root.Attributes.Append(rootAttribut);
             rootAttribut = myDocument.CreateAttribute("xmlns:vlc");
-            rootAttribut.Value = "http://www.videolan.org/vlc/playlist/ns/0/";
+            rootAttribut.Value = vlcNamespace;
             root.Attributes.Append(rootAttribut);
             //create elements
             XmlElement title = myDocument.CreateElement("title");
@@ -38,10 +39,10 @@ namespace GalveVel.Media.Video
             rootAttribut = myDocument.CreateAttribute("application");
             rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
             extension1.Attributes.Append(rootAttribut);
-            XmlElement vlcid = myDocument.CreateElement("vlc:id", "http://www.videolan.org/vlc/playlist/ns/0/");
+            XmlElement vlcid = myDocument.CreateElement("vlc:id", vlcNamespace);
             XmlNode vlcidText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             vlcidText.InnerText = "0";
-            XmlElement vlcoption = myDocument.CreateElement("vlc:option", "http://www.videolan.org/vlc/playlist/ns/0/");
+            XmlElement vlcoption = myDocument.CreateElement("vlc:option", vlcNamespace);
             XmlNode vlcoptionText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             vlcoptionText.InnerText = "sout=#transcode{vcodec=mp2v,vb=2000,fps=30,width=640,acodec=mp3,ab=128,channels=2,samplerate=48000}:std{access=http,mux=ts,dst=0.0.0.0:8080}";
 
@@ -50,7 +51,7 @@ namespace GalveVel.Media.Video
             rootAttribut = myDocument.CreateAttribute("application");
             rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
             extension2.Attributes.Append(rootAttribut);
-            XmlElement vlcitem = myDocument.CreateElement("vlc:item", "http://www.videolan.org/vlc/playlist/ns/0/");
+            XmlElement vlcitem = myDocument.CreateElement("vlc:item", vlcNamespace);
             rootAttribut = myDocument.CreateAttribute("tid");
             rootAttribut.Value = "0";
             vlcitem.Attributes.Append(rootAttribut);
