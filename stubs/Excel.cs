@@ -34,8 +34,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<Workbook> open = new List<Workbook>();
 
-        public int Count => open.Count;
-
         public Workbook Add(object Template)
         {
             Workbook workbook = new Workbook(open);

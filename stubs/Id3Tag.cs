@@ -158,8 +158,6 @@ namespace Id3Tag.HighLevel.Id3Frame
 {
     public class TextFrame : IFrame
     {
-        public TextFrame() { }
-
         public TextFrame(string id, string content, Encoding encoding)
         {
             Descriptor.Id = id;
@@ -174,7 +172,6 @@ namespace Id3Tag.HighLevel.Id3Frame
     public class CommentFrame : IFrame
     {
         public FrameType Type => FrameType.CommentFrame;
-        public FrameDescriptor Descriptor { get; } = new FrameDescriptor { Id = "COMM" };
         public string Text { get; set; }
     }
 }

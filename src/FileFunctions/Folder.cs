@@ -58,8 +58,6 @@ namespace GalveVel.FileFunctions
 
         public static void CopyOrMoveFilesFromFolderToNewFolder(String oldFolderPar, String newFolderPar)
         {
-            String oldFolder = oldFolderPar;
-
             if (!Directory.Exists(newFolderPar))
             {
                 Directory.CreateDirectory(newFolderPar);
@@ -73,7 +71,7 @@ namespace GalveVel.FileFunctions
 
             }
             else
-                FileSystem.CopyDirectory(oldFolder, newFolderPar,
+                FileSystem.CopyDirectory(oldFolderPar, newFolderPar,
                                           UIOption.AllDialogs);
         }
 

@@ -29,7 +29,6 @@ namespace GalveVel.MsOffice
                 myExcelApplication.ScreenUpdating = showExcel;
 
                 //Workbook anlegen
-                int anz = myExcelApplication.Workbooks.Count;
                 myExcelWorkbook = myExcelApplication.Workbooks.Add(Missing.Value);
                 myExcelWorkSheet = (Excel.Worksheet)myExcelWorkbook.ActiveSheet;
 
@@ -67,7 +66,6 @@ namespace GalveVel.MsOffice
 
 
                 //Workbook anlegen
-                int anz = myExcelApplication.Workbooks.Count;
                 myExcelWorkbook = myExcelApplication.Workbooks.Add(Missing.Value);
                 myExcelWorkSheet = (Excel.Worksheet)myExcelWorkbook.ActiveSheet;
                 myExcelWorkSheet.Name = sheetNamePar;

@@ -72,13 +72,12 @@ namespace GalveVel.Media.Musik
                 if (tagFileState.Id3V2TagFound)
                 {
                     tagV2 = id3TagManager.ReadV2Tag(filePath);
-                    String content = "";
                     foreach (IFrame iFrame in tagV2)
                     {
                         if (iFrame.Type == FrameType.TextFrame | iFrame.Type == FrameType.CommentFrame)
                         {
-                            TextFrame textFrame = new TextFrame();
-                            CommentFrame commentFrame = new CommentFrame();
+                            TextFrame textFrame;
+                            CommentFrame commentFrame;
 
                             if (iFrame.Type == FrameType.TextFrame)
                             {
@@ -120,15 +119,11 @@ namespace GalveVel.Media.Musik
                                         Length = textFrame.Content;
                                         break;
                                 }
-
-                                content += "\n" + textFrame.Descriptor.Id + ":" + textFrame.Content;
                             }
                             else
                             {
                                 commentFrame = (CommentFrame)iFrame;
                                 Comment = commentFrame.Text;
-
-                                content += "\n" + commentFrame.Descriptor.Id + ":" + commentFrame.Text;
                             }
                         }
                     }

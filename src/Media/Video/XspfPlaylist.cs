@@ -9,7 +9,6 @@ namespace GalveVel.Media.Video
         XmlDocument myDocument = new XmlDocument();
         public XspfPlaylist()
         {
-            XmlDocument myDoc = myDocument;
             string vlcNamespace = "http://www.videolan.org/vlc/playlist/ns/0/";
             //create root-element
             XmlElement root = myDocument.CreateElement("playlist");
@@ -85,7 +84,7 @@ namespace GalveVel.Media.Video
             root.AppendChild(title);
             root.AppendChild(trackList);
             root.AppendChild(extension2);
-            myDoc.AppendChild(root);
+            myDocument.AppendChild(root);
 
             XmlTextWriter writer = new XmlTextWriter(@"C:\output.xspf", Encoding.UTF8);
             writer.Formatting = Formatting.Indented;

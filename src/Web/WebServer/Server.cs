@@ -105,14 +105,12 @@ namespace GalveVel.Web.WebServer
         /// </summary>
         private void StartServer()
         {
-            int port = _Port;
-            int backlog = _Backlog;
             // Listens on all IPv4 interfaces on the given port; Bind throws on this thread if the
             // port is already taken.
             Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
-            sock.Bind(new IPEndPoint(IPAddress.Any, port));
-            sock.Listen(backlog);
+            sock.Bind(new IPEndPoint(IPAddress.Any, _Port));
+            sock.Listen(_Backlog);
             sock.BeginAccept(new AsyncCallback(this.e_Completed), sock);
 
             // Only one accept is ever pending: the loop issues the next BeginAccept only after

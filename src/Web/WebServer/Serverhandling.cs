@@ -195,16 +195,15 @@ namespace GalveVel.Web.WebServer
 
         private void sendFile(String filename)
         {
-            Stream fileStreamtemp;
+            Stream fileStream;
             if (filename.Contains(":"))
             {
-                fileStreamtemp = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, BufferSize, false);
+                fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, BufferSize, false);
             }
             else
             {
-                fileStreamtemp = new FileStream(WebRootFolder + "\\" + filename, FileMode.Open, FileAccess.Read, FileShare.Read, BufferSize, false);
+                fileStream = new FileStream(WebRootFolder + "\\" + filename, FileMode.Open, FileAccess.Read, FileShare.Read, BufferSize, false);
             }
-            Stream fileStream = fileStreamtemp;
             SendStream(fileStream, filename);
         }
 
