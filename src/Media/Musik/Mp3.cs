@@ -180,7 +180,7 @@ namespace GalveVel.Media.Musik
             {
                 Audio audioInfo = new Audio(filePath);
                 length = audioInfo.Duration;
-                Length = new DateTime(Convert.ToInt64(10000000 * length)).TimeOfDay.ToString(@"hh\:mm\:ss");
+                Length = new DateTime(Convert.ToInt64(TimeSpan.TicksPerSecond * length)).TimeOfDay.ToString(@"hh\:mm\:ss");
                 audioInfo.Dispose();
             }
             catch (Exception)

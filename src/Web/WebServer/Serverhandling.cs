@@ -249,7 +249,7 @@ namespace GalveVel.Web.WebServer
             }
             catch (SocketException e)
             {
-                if (e.ErrorCode == 10053)
+                if (e.SocketErrorCode == SocketError.ConnectionAborted)
                 {
                     if (stream != null)
                     {
