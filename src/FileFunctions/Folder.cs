@@ -63,9 +63,9 @@ namespace GalveVel.FileFunctions
                 Directory.CreateDirectory(newFolderPar);
             }
 
-            DirectoryInfo d1 = new DirectoryInfo(oldFolderPar);
-            DirectoryInfo d2 = new DirectoryInfo(newFolderPar);
-            if (d1.Root.ToString() == d2.Root.ToString())
+            DirectoryInfo oldDirectory = new DirectoryInfo(oldFolderPar);
+            DirectoryInfo newDirectory = new DirectoryInfo(newFolderPar);
+            if (oldDirectory.Root.ToString() == newDirectory.Root.ToString())
             {
                 FileSystem.MoveDirectory(oldFolderPar, newFolderPar);
 

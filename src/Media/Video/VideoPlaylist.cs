@@ -16,30 +16,30 @@ namespace GalveVel.Media.Video
         public static String GenerateMPCPL(List<String> filesPar, String folderPar, String savePath)
         {
 
-            String p_before = "";
+            String playlistPath = "";
             FileStream fs;
             if (savePath == "")
-                p_before = folderPar + "\\" + "playlist.mpcpl";
-            else p_before = savePath;
-            if (!File.Exists(p_before))
+                playlistPath = folderPar + "\\" + "playlist.mpcpl";
+            else playlistPath = savePath;
+            if (!File.Exists(playlistPath))
             {
-                fs = File.Create(p_before);
+                fs = File.Create(playlistPath);
                 fs.Close();
             }
 
             String piece = "MPCPLAYLIST\r\n";
             StreamWriter sw;
             int cnt=0;
-            foreach (String a in filesPar)
+            foreach (String file in filesPar)
             {
                 cnt++;
                 piece += cnt.ToString() + ",type,0\r\n";
-                piece += cnt.ToString() + ",filename," + a + "\r\n";
+                piece += cnt.ToString() + ",filename," + file + "\r\n";
             }
-            sw = new StreamWriter(p_before, false, System.Text.Encoding.Unicode);
+            sw = new StreamWriter(playlistPath, false, System.Text.Encoding.Unicode);
             sw.Write(piece);
             sw.Close();
-            return p_before;
+            return playlistPath;
         }
 
 
@@ -59,30 +59,30 @@ namespace GalveVel.Media.Video
             </ASX>
             */
 
-            String p_before = "";
+            String playlistPath = "";
             FileStream fs;
             if (savePath == "")
-                p_before = folderPar + "\\" + "playlist.asx";
-            else p_before = savePath;
-            if (!File.Exists(p_before))
+                playlistPath = folderPar + "\\" + "playlist.asx";
+            else playlistPath = savePath;
+            if (!File.Exists(playlistPath))
             {
-                fs = File.Create(p_before);
+                fs = File.Create(playlistPath);
                 fs.Close();
             }
 
             String piece = "<ASX version = \"3.0\">\r\n";
             StreamWriter sw;
             int cnt = 0;
-            foreach (String a in filesPar)
+            foreach (String file in filesPar)
             {
                 cnt++;
-                piece += "<Entry><Ref href = \"" + System.Security.SecurityElement.Escape(a) + "\"/></Entry>\r\n";
+                piece += "<Entry><Ref href = \"" + System.Security.SecurityElement.Escape(file) + "\"/></Entry>\r\n";
             }
             piece += "</ASX>\r\n";
-            sw = new StreamWriter(p_before, false, System.Text.Encoding.UTF8);
+            sw = new StreamWriter(playlistPath, false, System.Text.Encoding.UTF8);
             sw.Write(piece);
             sw.Close();
-            return p_before;
+            return playlistPath;
         }
 
     }

@@ -12,15 +12,15 @@ namespace GalveVel.Media.Video
             string vlcNamespace = "http://www.videolan.org/vlc/playlist/ns/0/";
             //create root-element
             XmlElement root = myDocument.CreateElement("playlist");
-            XmlAttribute rootAttribut = myDocument.CreateAttribute("version");
-            rootAttribut.Value = "1";
-            root.Attributes.Append(rootAttribut);
-            rootAttribut = myDocument.CreateAttribute("xmlns");
-            rootAttribut.Value = "http://xspf.org/ns/0/";
-            root.Attributes.Append(rootAttribut);
-            rootAttribut = myDocument.CreateAttribute("xmlns:vlc");
-            rootAttribut.Value = vlcNamespace;
-            root.Attributes.Append(rootAttribut);
+            XmlAttribute attribute = myDocument.CreateAttribute("version");
+            attribute.Value = "1";
+            root.Attributes.Append(attribute);
+            attribute = myDocument.CreateAttribute("xmlns");
+            attribute.Value = "http://xspf.org/ns/0/";
+            root.Attributes.Append(attribute);
+            attribute = myDocument.CreateAttribute("xmlns:vlc");
+            attribute.Value = vlcNamespace;
+            root.Attributes.Append(attribute);
             //create elements
             XmlElement title = myDocument.CreateElement("title");
             XmlNode titleText = myDocument.CreateNode(XmlNodeType.Text, "", "");
@@ -35,9 +35,9 @@ namespace GalveVel.Media.Video
             XmlNode durationText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             durationText.InnerText = "23445";
             XmlElement extension1 = myDocument.CreateElement("extension");
-            rootAttribut = myDocument.CreateAttribute("application");
-            rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
-            extension1.Attributes.Append(rootAttribut);
+            attribute = myDocument.CreateAttribute("application");
+            attribute.Value = "http://www.videolan.org/vlc/playlist/0";
+            extension1.Attributes.Append(attribute);
             XmlElement vlcid = myDocument.CreateElement("vlc:id", vlcNamespace);
             XmlNode vlcidText = myDocument.CreateNode(XmlNodeType.Text, "", "");
             vlcidText.InnerText = "0";
@@ -47,13 +47,13 @@ namespace GalveVel.Media.Video
 
             //create node
             XmlElement extension2 = myDocument.CreateElement("extension");
-            rootAttribut = myDocument.CreateAttribute("application");
-            rootAttribut.Value = "http://www.videolan.org/vlc/playlist/0";
-            extension2.Attributes.Append(rootAttribut);
+            attribute = myDocument.CreateAttribute("application");
+            attribute.Value = "http://www.videolan.org/vlc/playlist/0";
+            extension2.Attributes.Append(attribute);
             XmlElement vlcitem = myDocument.CreateElement("vlc:item", vlcNamespace);
-            rootAttribut = myDocument.CreateAttribute("tid");
-            rootAttribut.Value = "0";
-            vlcitem.Attributes.Append(rootAttribut);
+            attribute = myDocument.CreateAttribute("tid");
+            attribute.Value = "0";
+            vlcitem.Attributes.Append(attribute);
 
             //append elements
             title.AppendChild(titleText);

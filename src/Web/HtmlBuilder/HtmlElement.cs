@@ -73,10 +73,10 @@ namespace GalveVel.Web.HtmlBuilder
                 {
                     if (this.HAttributes != null)
                     {
-                        foreach (HtmlAribute A in this.HAttributes)
+                        foreach (HtmlAribute attribute in this.HAttributes)
                         {
                             // AtValue is placed between double quotes as given.
-                            attributeList = attributeList + " " + A.AtName + "=\"" + A.AtValue + "\"";
+                            attributeList = attributeList + " " + attribute.AtName + "=\"" + attribute.AtValue + "\"";
                         }
                     }
 

@@ -84,9 +84,9 @@ namespace GalveVel.Web.WebServer
                 {
                     if ((words[1].Contains("?")) & (orderToAplication != null))
                     {
-                        String[] temp = words[1].Split("?".ToCharArray());
-                        orderToAplication(temp[1]);
-                        words[1] = temp[0];
+                        String[] urlParts = words[1].Split("?".ToCharArray());
+                        orderToAplication(urlParts[1]);
+                        words[1] = urlParts[0];
                         SendContent(words, pos);
                     }
                     //handle function calls
@@ -137,8 +137,8 @@ namespace GalveVel.Web.WebServer
             {
                 if (getFile != null)
                 {
-                    String[] tada = words[1].Split("/".ToCharArray());
-                    String[] fileid = tada[1].Split("=".ToCharArray());
+                    String[] urlParts = words[1].Split("/".ToCharArray());
+                    String[] fileid = urlParts[1].Split("=".ToCharArray());
                     //get the filename now
                     String filenameToSend = String.Empty;
                     getFile(fileid[1], ref filenameToSend);
@@ -151,11 +151,11 @@ namespace GalveVel.Web.WebServer
             {
                 if (getFile != null)
                 {
-                    String[] tada = words[1].Split("=".ToCharArray());
+                    String[] urlParts = words[1].Split("=".ToCharArray());
                     //get the filename now
                     String filenameToReDirect = String.Empty;
-                    getFile(tada[1], ref filenameToReDirect);
-                    sendRedirectGetFile(new FileInfo(filenameToReDirect).Name, tada[1]);
+                    getFile(urlParts[1], ref filenameToReDirect);
+                    sendRedirectGetFile(new FileInfo(filenameToReDirect).Name, urlParts[1]);
                 }
                 return true;
             }
