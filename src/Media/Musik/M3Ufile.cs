@@ -73,8 +73,6 @@ namespace GalveVel.Media.Musik
                 }
             }
 
-            fs.Close();
-
         }
 
         public void SaveM3UFile(string fileName)

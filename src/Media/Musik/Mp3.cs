@@ -160,15 +160,8 @@ namespace GalveVel.Media.Musik
                 tagV2.Add(new TextFrame("TLEN", Length, Encoding.Default));
                 tagV2.Add(new CommentFrame { Text = Comment });
             
-                try
-                {
-                    id3TagManager.WriteV1Tag(FilePath, tagV1);
-                    id3TagManager.WriteV2Tag(FilePath, tagV2);
-                }
-                catch (Exception)
-                {
-                    throw;
-                };
+                id3TagManager.WriteV1Tag(FilePath, tagV1);
+                id3TagManager.WriteV2Tag(FilePath, tagV2);
             }
         }
 

@@ -245,18 +245,10 @@ namespace GalveVel.Web.WebServer
                     for (int got = 0, n = 1; got < read && n > 0; got += n) n = stream.Read(sendData, got, read - got);
                     Sock.Send(sendData);
                 }
-                stream.Close();
             }
             catch (SocketException e)
             {
-                if (e.SocketErrorCode == SocketError.ConnectionAborted)
-                {
-                    if (stream != null)
-                    {
-                        stream.Close();
-                    }
-                }
-                else throw e;
+                if (e.SocketErrorCode != SocketError.ConnectionAborted) throw e;
             }
             finally
             {
